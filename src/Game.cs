@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
+using System.Linq;
+using System.Threading;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX.DirectInput;
@@ -9,6 +12,185 @@ using System.Windows.Forms;
 
 namespace ElementalStorm
 {
+    /// <summary>
+    /// Base of the game: Run makes the window and the DirectX devices on it, calls
+    /// InitializeResources, then runs FrameRate frames a second until Quit or the window closes.
+    /// A frame reads the input, calls Update, updates every sprite and text handed to Add and
+    /// draws them.
+    /// </summary>
+    public class Game
+    {
+        // Member vars
+        public static Microsoft.DirectX.Direct3D.Device Device;
+        public static Microsoft.DirectX.DirectSound.Device DSDevice;
+        public static Microsoft.DirectX.DirectInput.Device DIDevice;
+        public static Microsoft.DirectX.DirectInput.Device DIMouse;
+        /// <summary>
+        /// Screen position of the window's drawing area, refreshed every frame.
+        /// </summary>
+        public static Point Position;
+        public static Size Resolution;
+        public static string PicturesPath;
+        public static string MusicPath;
+        public static string SoundPath;
+        public int FrameRate;
+
+        /// <summary>
+        /// Held over each frame and inside Add and Clear, since the countdown's timer thread may
+        /// change the screen.
+        /// </summary>
+        private static object m_Lock = new object();
+        private static List<IDisposable> m_Resources = new List<IDisposable>();
+        private static List<Sprite> m_Sprites = new List<Sprite>();
+        private static List<Text2D> m_Texts = new List<Text2D>();
+        private static bool m_Quit;
+        private Form m_Window;
+        private Microsoft.DirectX.Direct3D.Sprite m_SpriteBatch;
+
+        public virtual void InitializeResources()
+        {
+        }
+
+        public virtual void Update()
+        {
+        }
+
+        /// <summary>
+        /// Pictures, sounds and fonts of the current screen, disposed by Clear.
+        /// </summary>
+        public static void Add(IDisposable resource)
+        {
+            lock (m_Lock)
+            {
+                m_Resources.Add(resource);
+            }
+        }
+        public static void Add(Sprite sprite)
+        {
+            lock (m_Lock)
+            {
+                m_Sprites.Add(sprite);
+            }
+        }
+        public static void Add(Text2D text)
+        {
+            lock (m_Lock)
+            {
+                m_Texts.Add(text);
+            }
+        }
+
+        public static void Clear()
+        {
+            lock (m_Lock)
+            {
+                foreach (IDisposable resource in m_Resources)
+                {
+                    resource.Dispose();
+                }
+                m_Resources.Clear();
+                m_Sprites.Clear();
+                m_Texts.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Ends the game loop after the current frame and closes the window.
+        /// </summary>
+        public static void Quit()
+        {
+            m_Quit = true;
+        }
+
+        public void Run()
+        {
+            Start();
+            Stopwatch clock = Stopwatch.StartNew();
+            for (long frames = 1; RunFrame(); frames++)
+            {
+                Application.DoEvents();
+                long wait = frames * 1000 / FrameRate - clock.ElapsedMilliseconds;
+                if (wait > 0)
+                {
+                    Thread.Sleep((int)wait);
+                }
+            }
+        }
+
+        public void Start()
+        {
+            m_Quit = false;
+            m_Window = new Form();
+            m_Window.ClientSize = Resolution;
+            m_Window.Show();
+
+            PresentParameters presentParams = new PresentParameters();
+            presentParams.Windowed = true;
+            presentParams.SwapEffect = SwapEffect.Discard;
+            Device = new Microsoft.DirectX.Direct3D.Device(0, DeviceType.Hardware, m_Window, CreateFlags.SoftwareVertexProcessing, presentParams);
+            m_SpriteBatch = new Microsoft.DirectX.Direct3D.Sprite(Device);
+
+            DIDevice = new Microsoft.DirectX.DirectInput.Device(SystemGuid.Keyboard);
+            DIDevice.SetCooperativeLevel(m_Window, CooperativeLevelFlags.NonExclusive | CooperativeLevelFlags.Background);
+            DIDevice.Acquire();
+            DIMouse = new Microsoft.DirectX.DirectInput.Device(SystemGuid.Mouse);
+            DIMouse.SetCooperativeLevel(m_Window, CooperativeLevelFlags.NonExclusive | CooperativeLevelFlags.Background);
+            DIMouse.Acquire();
+
+            DSDevice = new Microsoft.DirectX.DirectSound.Device();
+            DSDevice.SetCooperativeLevel(m_Window, CooperativeLevel.Priority);
+
+            InitializeResources();
+        }
+
+        /// <summary>
+        /// Runs one frame; false once the game loop is over.
+        /// </summary>
+        public bool RunFrame()
+        {
+            if (!m_Window.Created)
+            {
+                return false;
+            }
+            lock (m_Lock)
+            {
+                Position = m_Window.PointToScreen(Point.Empty);
+                Keyboard.Update();
+                Mouse.Update();
+                Update();
+                foreach (Sprite sprite in m_Sprites)
+                {
+                    sprite.Update();
+                }
+                foreach (Text2D text in m_Texts)
+                {
+                    text.InternalUpdate();
+                }
+
+                Device.Clear(ClearFlags.Target, Color.Black, 1.0f, 0);
+                Device.BeginScene();
+                m_SpriteBatch.Begin(SpriteFlags.AlphaBlend);
+                // The highest ZOrder is drawn first, so it stands furthest behind.
+                foreach (Sprite sprite in m_Sprites.OrderByDescending(item => item.ZOrder))
+                {
+                    sprite.Render(m_SpriteBatch);
+                }
+                m_SpriteBatch.End();
+                foreach (Text2D text in m_Texts)
+                {
+                    text.Render();
+                }
+                Device.EndScene();
+                Device.Present();
+            }
+            if (m_Quit)
+            {
+                m_Window.Close();
+            }
+            return !m_Quit;
+        }
+    }
+
     /// <summary>
     /// Wraps one DirectSound static secondary buffer loaded from a file under Game.SoundPath;
     /// Game.DSDevice must exist before any Sound is built.

@@ -1,0 +1,7 @@
+namespace ElementalStorm
+{
+	public enum ESolutionShape
+	{
+		DIAMOND
+	}
+}

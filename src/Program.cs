@@ -1,0 +1,13 @@
+using System;
+
+namespace ElementalStorm
+{
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            new ElementalStormGame().Run();
+        }
+    }
+}

@@ -36,7 +36,7 @@ namespace ElementalStorm
         /// <summary>
         /// Moves on one game loop; the sprite showing it calls this each frame it is drawn.
         /// </summary>
-        public void Update()
+        internal void Update()
         {
             if (m_Playing && ++m_FrameLoops >= m_Frames[m_CurrentFrame].Duration)
             {

@@ -1054,10 +1054,11 @@ namespace ElementalStorm
         }
 
         /// <summary>
-        /// Uses IsPressed, not IsTriggered, so holding a key is enough.
+        /// Uses IsTriggered, as the other story screens do, so the Space press that left the Fire
+        /// finish screen does not also leave the ending.
         /// </summary>
         private void FinishUpdate(){
-            if (Keyboard.IsPressed(Key.Space) || Keyboard.IsPressed(Key.Return))
+            if (Keyboard.IsTriggered(Key.Space) || Keyboard.IsTriggered(Key.Return))
             {
                 ChangeStates(EGameState.MAIN_SCREEN);
             }

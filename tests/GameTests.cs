@@ -53,7 +53,8 @@ namespace ElementalStorm.Tests
         {
             Player.Start();
             Player.Game.ChangeStates(screen);
-            Player.Press(Keys.Space);
+            // Held over several frames, as a person's press is.
+            Player.Press(Keys.Space, 4);
             Assert.Equal(next, GameState);
         }
 

@@ -47,7 +47,7 @@ namespace ElementalStorm
 		private Location FindTriggerPoint()
 		{
 			Location triggerPoint = new Location();
-			int endRows = m_Board.Rows - 1;
+			int endRows = m_Board.Rows - 2;
 			int endColumns = m_Board.Columns - 1;
 
 			// Find a diamond of blank cells

@@ -73,7 +73,7 @@ namespace ElementalStorm
             }
 
             // Check bottom cell
-            if((row < board.Rows) && (board.GetCellStatus(row+1, col) == state))
+            if((row < board.Rows - 1) && (board.GetCellStatus(row+1, col) == state))
             {
                 match_list.Add((row+1) * board.m_Columns + col);
             }
@@ -85,7 +85,7 @@ namespace ElementalStorm
             }
 
             // Check right cell
-            if((col < board.Columns) && (board.GetCellStatus(row, col+1) == state))
+            if((col < board.Columns - 1) && (board.GetCellStatus(row, col+1) == state))
             {
                 match_list.Add(row * board.m_Columns + col + 1);
             }
@@ -130,7 +130,7 @@ namespace ElementalStorm
             }
 
             // Check bottom cell
-            if ((row < board.Rows) && (board.GetCellStatus(row + 1, col) == state))
+            if ((row < board.Rows - 1) && (board.GetCellStatus(row + 1, col) == state))
             {
                 ElementObj newElem = new ElementObj((row + 1) * board.Columns + col, state, level);
                 searchQueue.Enqueue(newElem);
@@ -146,7 +146,7 @@ namespace ElementalStorm
             }
 
             // Check right cell
-            if ((col < board.Columns) && (board.GetCellStatus(row, col + 1) == state))
+            if ((col < board.Columns - 1) && (board.GetCellStatus(row, col + 1) == state))
             {
                 ElementObj newElem = new ElementObj(row * board.Columns + col + 1, state, level);
                 searchQueue.Enqueue(newElem);

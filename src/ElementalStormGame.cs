@@ -323,7 +323,10 @@ namespace ElementalStorm
 
             // music
             if (Music != null)
+            {
                 Music.Stop();
+                Music.Dispose();
+            }
             Music = new Music("Bass Pad 01.wav");
             Music.Play();
         }
@@ -457,6 +460,7 @@ namespace ElementalStorm
         {
             Cursor.Hide();
             PeriodicTimer.Enabled = true;
+            Paused = false;
 
             //Background
             Picture picBackGround;
@@ -1177,32 +1181,36 @@ namespace ElementalStorm
             }
         }
         /// <summary>
-        /// Runs on the timer thread once a second. It counts down while time remains. On the first
-        /// tick at zero, the player advances to the level's FINISH state (the state value plus 1)
-        /// only with a strictly higher score; a tie or a lower score leads to GAME_OVER.
+        /// Runs on the timer thread once a second, under the frame lock so that no frame runs while
+        /// it changes the screen. It counts down while time remains. On the first tick at zero, the
+        /// player advances to the level's FINISH state (the state value plus 1) only with a strictly
+        /// higher score; a tie or a lower score leads to GAME_OVER.
         /// </summary>
         private void OnTimedEvent(Object source, ElapsedEventArgs e)
         {
             TimeSpan ts;
             
-            if (GameTimer.TotalSeconds > 0)
+            lock (m_Lock)
             {
-                //+++Decrement the high score countdown
-                ts = TimeSpan.FromSeconds(1);
-                GameTimer -= ts;
-                GameTimerText.Text = GameTimer.Minutes.ToString() + ":" + GameTimer.Seconds.ToString().PadLeft(2,'0');
-            }
-            else
-            {
-                // Relies on each level being followed directly by its FINISH state in EGameState.
-                int gs = (int)GameState + 1;
-                if (PlayerBoard.Score > EnemyBoard.Score)
+                if (GameTimer.TotalSeconds > 0)
                 {
-                    ChangeStates((EGameState)gs);
+                    //+++Decrement the high score countdown
+                    ts = TimeSpan.FromSeconds(1);
+                    GameTimer -= ts;
+                    GameTimerText.Text = GameTimer.Minutes.ToString() + ":" + GameTimer.Seconds.ToString().PadLeft(2,'0');
                 }
                 else
                 {
-                    ChangeStates(EGameState.GAME_OVER);
+                    // Relies on each level being followed directly by its FINISH state in EGameState.
+                    int gs = (int)GameState + 1;
+                    if (PlayerBoard.Score > EnemyBoard.Score)
+                    {
+                        ChangeStates((EGameState)gs);
+                    }
+                    else
+                    {
+                        ChangeStates(EGameState.GAME_OVER);
+                    }
                 }
             }
         }

@@ -36,10 +36,10 @@ namespace ElementalStorm
         public int FrameRate;
 
         /// <summary>
-        /// Held over each frame and inside Add and Clear, since the countdown's timer thread may
-        /// change the screen.
+        /// Held over each frame and inside Add and Clear, and by a subclass over work on another
+        /// thread, such as the countdown's timer, that may change the screen.
         /// </summary>
-        private static object m_Lock = new object();
+        protected static object m_Lock = new object();
         private static List<IDisposable> m_Resources = new List<IDisposable>();
         private static List<Sprite> m_Sprites = new List<Sprite>();
         private static List<Text2D> m_Texts = new List<Text2D>();
@@ -583,8 +583,9 @@ namespace ElementalStorm
         public List<Sprite> m_Sprites;
         protected EDirection m_Direction;
 
-        public NextCell(System.Drawing.Point pt)
+        public NextCell(System.Drawing.Point pt, EDirection direction)
         {
+            m_Direction = direction;
             m_States = new List<EElement>();
             m_Sprites = new List<Sprite>();
             m_Position = new System.Drawing.Point(pt.X, pt.Y);
@@ -615,8 +616,8 @@ namespace ElementalStorm
             for (int i = 0; i < NUM_SPRITES; ++i)
             {
                 m_Sprites[i].Clear();
-                // m_Direction is still its default here because subclass constructors set it after
-                // this base constructor, so the first layout uses that default case.
+                // The subclass hands its direction to this constructor, so the first layout
+                // already follows it.
                 switch (m_Direction)
                 {
                     case EDirection.UP:
@@ -677,8 +678,7 @@ namespace ElementalStorm
             for (int i = 0; i < m_Sprites.Count; ++i)
             {
                 m_Sprites[i].Clear();
-                // Positions are recomputed here, so the subclass direction takes effect from the
-                // first call on.
+                // Positions are recomputed here in the same direction as in the constructor.
                 switch (m_Direction)
                 {
                     case EDirection.UP:
@@ -730,9 +730,8 @@ namespace ElementalStorm
     {
 
         public PlayerNextCell(System.Drawing.Point pt)
-            : base(pt)
+            : base(pt, EDirection.DOWN)
         {
-            m_Direction = EDirection.DOWN;
         }
     }
     /// <summary>
@@ -741,9 +740,8 @@ namespace ElementalStorm
     public class OpponentNextCell : NextCell
     {
         public OpponentNextCell(System.Drawing.Point pt)
-            :base(pt)
+            :base(pt, EDirection.UP)
         {
-            m_Direction = EDirection.UP;
         }
     }
 }

@@ -127,6 +127,18 @@ namespace ElementalStorm.Tests
             Assert.Equal("", PausedMessage.Text);
             Assert.Equal("Player: 4", PlayerScore.Text);
             WaitFor(() => GameTimer < left);
+
+            // A level left while paused does not leave the next one frozen.
+            Player.Press(Keys.P);
+            Player.Press(Keys.Escape);
+            Player.Press(Keys.Return);
+            Player.Press(Keys.Space);
+            Assert.Equal(EGameState.EARTH_LEVEL1, GameState);
+            PlayerBoard.SetCellStatus(0, EElement.FIRE);
+            Player.Frames(1);
+            PlayerBoard.SetCellStatus(1, EElement.FIRE);
+            Player.Frames(1);
+            Assert.Equal("Player: 4", PlayerScore.Text);
         }
 
         [Fact]

@@ -179,13 +179,13 @@ namespace ElementalStorm
                     List<int> nextMatches = ElementObj.FindMatches(temp.Index, nextState, board, itemsClicked);
 
                     // Enqueue these items
-                    foreach(int indices in nextMatches)
+                    foreach(int matchIndex in nextMatches)
                     {
-                        ElementObj tempo = new ElementObj(indices, nextState, temp.Level + 1); 
-                        searchQueue.Enqueue(tempo);
+                        ElementObj newElem = new ElementObj(matchIndex, nextState, temp.Level + 1); 
+                        searchQueue.Enqueue(newElem);
                         // Add it to the return list
-                        returnList.Add(tempo);
-                        itemsClicked.Add(indices);
+                        returnList.Add(newElem);
+                        itemsClicked.Add(matchIndex);
                     }
                 }
             }

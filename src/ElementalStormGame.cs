@@ -289,15 +289,15 @@ namespace ElementalStorm
 
             Picture picStartText = new Picture("StartText.bmp", Color.FromArgb(0, 255, 0));
             Add(picStartText);
-            Frame frmHelpText = new Frame(picStartText, 0);
+            Frame frmStartText = new Frame(picStartText, 0);
             StartTextAnimation = new Animation();
-            StartTextAnimation.Add(frmHelpText);
+            StartTextAnimation.Add(frmStartText);
 
             picStartText = new Picture("StartTextSelected.bmp", Color.FromArgb(0, 255, 0));
             Add(picStartText);
-            frmHelpText = new Frame(picStartText, 0);
+            frmStartText = new Frame(picStartText, 0);
             StartTextSelectedAnimation = new Animation();
-            StartTextSelectedAnimation.Add(frmHelpText);
+            StartTextSelectedAnimation.Add(frmStartText);
             StartTextSprite = new Sprite();
             StartTextSprite.Add(StartTextSelectedAnimation);
             StartTextSprite.Position = new Point(512, 350);
@@ -312,9 +312,9 @@ namespace ElementalStorm
 
             picQuitText = new Picture("QuitText.bmp", Color.FromArgb(0, 255, 0));
             Add(picQuitText);
-            frmHelpText = new Frame(picQuitText, 0);
+            frmQuitText = new Frame(picQuitText, 0);
             QuitTextAnimation = new Animation();
-            QuitTextAnimation.Add(frmHelpText);
+            QuitTextAnimation.Add(frmQuitText);
             QuitTextSprite = new Sprite();
             QuitTextSprite.Add(QuitTextAnimation);
             QuitTextSprite.Position = new Point(512, 450);
@@ -376,13 +376,13 @@ namespace ElementalStorm
             Frame frmIntro = new Frame(picIntro, 0);
             Animation animIntro = new Animation();
             animIntro.Add(frmIntro);
-            Background spHelp = new Background();
-            spHelp.Add(animIntro);
-            spHelp.Position = new Point(512, 384);
-            spHelp.ScaleX = (float)1024 / (float)picIntro.Width;
-            spHelp.ScaleY = (float)768 / (float)picIntro.Height;
-            spHelp.ZOrder = 10;
-            Add(spHelp);
+            Background spIntro = new Background();
+            spIntro.Add(animIntro);
+            spIntro.Position = new Point(512, 384);
+            spIntro.ScaleX = (float)1024 / (float)picIntro.Width;
+            spIntro.ScaleY = (float)768 / (float)picIntro.Height;
+            spIntro.ZOrder = 10;
+            Add(spIntro);
             if (Music != null)
             {
                 Music.Stop();
@@ -404,13 +404,13 @@ namespace ElementalStorm
             Frame frmGameOver = new Frame(picGameOver, 0);
             Animation animGameOver = new Animation();
             animGameOver.Add(frmGameOver);
-            Background spHelp = new Background();
-            spHelp.Add(animGameOver);
-            spHelp.Position = new Point(512, 384);
-            spHelp.ScaleX = (float)1024 / (float)picGameOver.Width;
-            spHelp.ScaleY = (float)768 / (float)picGameOver.Height;
-            spHelp.ZOrder = 10;
-            Add(spHelp);
+            Background spGameOver = new Background();
+            spGameOver.Add(animGameOver);
+            spGameOver.Position = new Point(512, 384);
+            spGameOver.ScaleX = (float)1024 / (float)picGameOver.Width;
+            spGameOver.ScaleY = (float)768 / (float)picGameOver.Height;
+            spGameOver.ZOrder = 10;
+            Add(spGameOver);
             if (Music != null)
             {
                 Music.Stop();
@@ -434,13 +434,13 @@ namespace ElementalStorm
             Frame frmStory = new Frame(picStory, 0);
             Animation animStory = new Animation();
             animStory.Add(frmStory);
-            Background spHelp = new Background();
-            spHelp.Add(animStory);
-            spHelp.Position = new Point(512, 384);
-            spHelp.ScaleX = (float)1024 / (float)picStory.Width;
-            spHelp.ScaleY = (float)768 / (float)picStory.Height;
-            spHelp.ZOrder = 10;
-            Add(spHelp);
+            Background spStory = new Background();
+            spStory.Add(animStory);
+            spStory.Position = new Point(512, 384);
+            spStory.ScaleX = (float)1024 / (float)picStory.Width;
+            spStory.ScaleY = (float)768 / (float)picStory.Height;
+            spStory.ZOrder = 10;
+            Add(spStory);
             if (Music != null)
             {
                 Music.Stop();
@@ -992,7 +992,7 @@ namespace ElementalStorm
         {
             int mouseY;
             int move = 0;
-            bool bCLicked = false;
+            bool bClicked = false;
 
             // Mouse motion is sampled only every 20 loops, which is about a third of a second at
             // 60 fps. That lets the movement accumulate past the 50 px threshold instead of being
@@ -1020,7 +1020,7 @@ namespace ElementalStorm
                     pos.Y >= GamePos.Y &&
                     pos.X <= (GamePos.X + res.Width) &&
                     pos.Y <= (GamePos.Y + res.Height))
-                    bCLicked = true;
+                    bClicked = true;
             }
 
             if (Keyboard.IsTriggered(Key.DownArrow) || ((move < -50)))
@@ -1041,7 +1041,7 @@ namespace ElementalStorm
                 m_StartIsSelected = true;
             }
             if (Keyboard.IsTriggered(Key.Return) ||
-                 Keyboard.IsTriggered(Key.Space) || bCLicked)
+                 Keyboard.IsTriggered(Key.Space) || bClicked)
             {
                 if (m_StartIsSelected == true)
                 {
@@ -1119,10 +1119,10 @@ namespace ElementalStorm
                 }
 
                 Random rand = new Random();
-                int vol = rand.Next(speechStrings.Count);
-                DragonSpeech.Text = speechStrings[vol];
-                vol = rand.Next(EthanStrings.Count);
-                EthanSpeech.Text = EthanStrings[vol];
+                int line = rand.Next(speechStrings.Count);
+                DragonSpeech.Text = speechStrings[line];
+                line = rand.Next(EthanStrings.Count);
+                EthanSpeech.Text = EthanStrings[line];
             }
 
             //+++Pause the game

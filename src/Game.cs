@@ -297,9 +297,9 @@ namespace ElementalStorm
                     m_KeyStates[i].IsPressed = false;
                 }
 
-                foreach (Key data2 in Game.DIDevice.GetPressedKeys())
+                foreach (Key key in Game.DIDevice.GetPressedKeys())
                 {
-                    m_KeyStates[(int)data2].IsPressed = true;
+                    m_KeyStates[(int)key].IsPressed = true;
                 }
             }
 

@@ -56,13 +56,13 @@ namespace ElementalStorm
         // Updating
         public static void Update()
         {
-            MouseState data1 = Game.DIMouse.CurrentMouseState;
-            byte[] data2 = data1.GetMouseButtons();
+            MouseState state = Game.DIMouse.CurrentMouseState;
+            byte[] pressedButtons = state.GetMouseButtons();
             int i;
             // Loop bounds come from the enum, so adding a button also needs larger arrays.
             for (i = (int)DIMouseButtons.Left; i <= (int)DIMouseButtons.Wheel; i++)
             {
-                if (data2[i] == 0)
+                if (pressedButtons[i] == 0)
                 {
                     buttons[i] = false;
                 }
@@ -79,7 +79,7 @@ namespace ElementalStorm
                     }
                 }
                 // Record the raw state for edge detection on the next frame.
-                buttons_prev[i] = (data2[i] == 0) ? false : true;
+                buttons_prev[i] = (pressedButtons[i] == 0) ? false : true;
             }
         }
 

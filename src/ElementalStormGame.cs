@@ -1047,7 +1047,7 @@ namespace ElementalStorm
                 {
                     // MAIN_SCREEN+1 is INTRO. The return stops any further menu handling on a
                     // scene that has just been cleared.
-                    ChangeStates((EGameState)((int)GameState + 1));
+                    ChangeStates(GameState + 1);
                     return;
                 }
                 else
@@ -1161,7 +1161,7 @@ namespace ElementalStorm
         {
             if (Keyboard.IsTriggered(Key.Space))
             {
-                ChangeStates((EGameState)((int)GameState + 1));
+                ChangeStates(GameState + 1);
             }
         }
 
@@ -1169,7 +1169,7 @@ namespace ElementalStorm
         {
             if (Keyboard.IsTriggered(Key.Space))
             {
-                ChangeStates((EGameState)((int)GameState + 1));
+                ChangeStates(GameState + 1);
             }
         }
 
@@ -1188,24 +1188,20 @@ namespace ElementalStorm
         /// </summary>
         private void OnTimedEvent(Object source, ElapsedEventArgs e)
         {
-            TimeSpan ts;
-            
             lock (m_Lock)
             {
                 if (GameTimer.TotalSeconds > 0)
                 {
                     //+++Decrement the high score countdown
-                    ts = TimeSpan.FromSeconds(1);
-                    GameTimer -= ts;
+                    GameTimer -= TimeSpan.FromSeconds(1);
                     GameTimerText.Text = GameTimer.Minutes.ToString() + ":" + GameTimer.Seconds.ToString().PadLeft(2,'0');
                 }
                 else
                 {
                     // Relies on each level being followed directly by its FINISH state in EGameState.
-                    int gs = (int)GameState + 1;
                     if (PlayerBoard.Score > EnemyBoard.Score)
                     {
-                        ChangeStates((EGameState)gs);
+                        ChangeStates(GameState + 1);
                     }
                     else
                     {

@@ -377,7 +377,7 @@ namespace ElementalStorm
                     {
                         // Flashing animations are cloned so each piece keeps its own frame
                         // counter, while steady animations are shared instances.
-                        Add(((Animation)ElementalStormGame.FlashingEarthcellAnimation.Clone()));
+                        Add((Animation)ElementalStormGame.FlashingEarthcellAnimation.Clone());
                     }
                     else
                     {
@@ -389,7 +389,7 @@ namespace ElementalStorm
                 {
                     if (flashing)
                     {
-                        Add(((Animation)ElementalStormGame.FlashingFirecellAnimation.Clone()));
+                        Add((Animation)ElementalStormGame.FlashingFirecellAnimation.Clone());
                     }
                     else
                     {
@@ -401,7 +401,7 @@ namespace ElementalStorm
                 {
                     if (flashing)
                     {
-                        Add(((Animation)ElementalStormGame.FlashingWatercellAnimation.Clone()));
+                        Add((Animation)ElementalStormGame.FlashingWatercellAnimation.Clone());
                     }
                     else
                     {
@@ -413,7 +413,7 @@ namespace ElementalStorm
                 {
                     if (flashing)
                     {
-                        Add(((Animation)ElementalStormGame.FlashingWindcellAnimation.Clone()));
+                        Add((Animation)ElementalStormGame.FlashingWindcellAnimation.Clone());
                     }
                     else
                     {
@@ -448,10 +448,9 @@ namespace ElementalStorm
                 int piecerecth = Animation.FirstPicture.Height;
                 int piecerectw = Animation.FirstPicture.Width;
 
-                System.Drawing.Point pieceposition = new System.Drawing.Point((int)Position.X, (int)Position.Y);
                 // The hit box is shrunk by 4 pixels in each dimension so it stays inside the cell
                 // border and neighbouring cells do not both react.
-                Rectangle playerpiecerect = new Rectangle(pieceposition.X, pieceposition.Y, piecerectw - 4, piecerecth - 4); // -4 pixels to fit into the border
+                Rectangle playerpiecerect = new Rectangle(Position.X, Position.Y, piecerectw - 4, piecerecth - 4); // -4 pixels to fit into the border
                 EElement CellState = ElementalStormGame.PlayerBoard.m_Cells[m_Index].State;
                 // Only blank cells accept a drop. The mouse point tested is the centre of the
                 // cursor picture, e.g. a 60x60 cursor at (100,100) tests (130,130).
@@ -591,23 +590,15 @@ namespace ElementalStorm
             m_Position = new System.Drawing.Point(pt.X, pt.Y);
 
             m_rand = new System.Random();
-            EElement e = EElement.FIRE;
             // Next(0, 4) yields 0 to 3, so the cast relies on the four elements occupying those
             // enum values.
-            e = (EElement)m_rand.Next(0, 4);
-            m_States.Add(e);
+            m_States.Add((EElement)m_rand.Next(0, 4));
 
-            e = EElement.FIRE;
-            e = (EElement)m_rand.Next(0, 4);
-            m_States.Add(e);
+            m_States.Add((EElement)m_rand.Next(0, 4));
 
-            e = EElement.FIRE;
-            e = (EElement)m_rand.Next(0, 4);
-            m_States.Add(e);
+            m_States.Add((EElement)m_rand.Next(0, 4));
 
-            e = EElement.FIRE;
-            e = (EElement)m_rand.Next(0, 4);
-            m_States.Add(e);
+            m_States.Add((EElement)m_rand.Next(0, 4));
 
             m_Sprites.Add(new Sprite());
             m_Sprites.Add(new Sprite());
@@ -671,9 +662,7 @@ namespace ElementalStorm
         {
             m_States.RemoveAt(0);
 
-            EElement e = EElement.FIRE;
-            e = (EElement)m_rand.Next(0, 4);
-            m_States.Add(e);
+            m_States.Add((EElement)m_rand.Next(0, 4));
 
             for (int i = 0; i < m_Sprites.Count; ++i)
             {

@@ -79,7 +79,7 @@ namespace ElementalStorm
                     }
                 }
                 // Record the raw state for edge detection on the next frame.
-                buttons_prev[i] = (pressedButtons[i] == 0) ? false : true;
+                buttons_prev[i] = pressedButtons[i] != 0;
             }
         }
 

@@ -280,8 +280,8 @@ namespace ElementalStorm
             spLogo.Position = new Point(512, 384);
             // Stretches the picture to fill the 1024x768 resolution whatever its own size. For
             // example, a 512x384 bitmap gets a scale of 2.0 on both axes.
-            spLogo.ScaleX = (float)1024 / (float)picLogo.Width;
-            spLogo.ScaleY = (float)768 / (float)picLogo.Height;
+            spLogo.ScaleX = (float)Resolution.Width / picLogo.Width;
+            spLogo.ScaleY = (float)Resolution.Height / picLogo.Height;
             // Backgrounds use ZOrder 10 and panels use 9. The cursor uses -10, so it draws in
             // front of both.
             spLogo.ZOrder = 10;
@@ -379,8 +379,8 @@ namespace ElementalStorm
             Background spIntro = new Background();
             spIntro.Add(animIntro);
             spIntro.Position = new Point(512, 384);
-            spIntro.ScaleX = (float)1024 / (float)picIntro.Width;
-            spIntro.ScaleY = (float)768 / (float)picIntro.Height;
+            spIntro.ScaleX = (float)Resolution.Width / picIntro.Width;
+            spIntro.ScaleY = (float)Resolution.Height / picIntro.Height;
             spIntro.ZOrder = 10;
             Add(spIntro);
             if (Music != null)
@@ -407,8 +407,8 @@ namespace ElementalStorm
             Background spGameOver = new Background();
             spGameOver.Add(animGameOver);
             spGameOver.Position = new Point(512, 384);
-            spGameOver.ScaleX = (float)1024 / (float)picGameOver.Width;
-            spGameOver.ScaleY = (float)768 / (float)picGameOver.Height;
+            spGameOver.ScaleX = (float)Resolution.Width / picGameOver.Width;
+            spGameOver.ScaleY = (float)Resolution.Height / picGameOver.Height;
             spGameOver.ZOrder = 10;
             Add(spGameOver);
             if (Music != null)
@@ -437,8 +437,8 @@ namespace ElementalStorm
             Background spStory = new Background();
             spStory.Add(animStory);
             spStory.Position = new Point(512, 384);
-            spStory.ScaleX = (float)1024 / (float)picStory.Width;
-            spStory.ScaleY = (float)768 / (float)picStory.Height;
+            spStory.ScaleX = (float)Resolution.Width / picStory.Width;
+            spStory.ScaleY = (float)Resolution.Height / picStory.Height;
             spStory.ZOrder = 10;
             Add(spStory);
             if (Music != null)
@@ -495,8 +495,8 @@ namespace ElementalStorm
             Background spBackground = new Background();
             spBackground.Add(animBackground);
             spBackground.Position = new Point(512, 384);
-            spBackground.ScaleX = (float)1024 / (float)picBackGround.Width;
-            spBackground.ScaleY = (float)768 / (float)picBackGround.Height;
+            spBackground.ScaleX = (float)Resolution.Width / picBackGround.Width;
+            spBackground.ScaleY = (float)Resolution.Height / picBackGround.Height;
             spBackground.ZOrder = 10;
             Add(spBackground);
 
@@ -810,9 +810,9 @@ namespace ElementalStorm
             // (2,3) on a 13-column board is index 29.
             PlayerBoard = new Board(7, 13);
             PlayerBoard.TopLeft = new Point(10, 400);
-            for (int row = 0; row < 7; row++)
+            for (int row = 0; row < PlayerBoard.Rows; row++)
             {
-                for (int col = 0; col < 13; col++)
+                for (int col = 0; col < PlayerBoard.Columns; col++)
                 {
                     switch (PlayerBoard.GetCellStatus(row, col))
                     {
@@ -863,9 +863,9 @@ namespace ElementalStorm
             // The enemy board uses the same 7x13 layout, placed above the player board at (10,10).
             EnemyBoard = new Board(7, 13);
             EnemyBoard.TopLeft = new Point(10, 10);
-            for (int row = 0; row < 7; row++)
+            for (int row = 0; row < EnemyBoard.Rows; row++)
             {
-                for (int col = 0; col < 13; col++)
+                for (int col = 0; col < EnemyBoard.Columns; col++)
                 {
                     switch (EnemyBoard.GetCellStatus(row, col))
                     {

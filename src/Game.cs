@@ -290,7 +290,7 @@ namespace ElementalStorm
                 int i;
 
                 // First init all keys to non-pressed
-                for (i = 0; i < 256; i++)
+                for (i = 0; i < m_KeyStates.Length; i++)
                 {
                     // Everything is cleared first because GetPressedKeys lists only keys that are
                     // down; a released key is simply absent.
@@ -305,7 +305,7 @@ namespace ElementalStorm
 
             {
                 int i = 0;
-                while (i < 256)
+                while (i < m_KeyStates.Length)
                 {
                     if (m_KeyStates[i].IsPressed) 
                     {

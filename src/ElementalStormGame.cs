@@ -175,11 +175,11 @@ namespace ElementalStorm
             GameState = EGameState.MAIN_SCREEN;
 
             PeriodicTimer = new System.Timers.Timer();
-            //+++Hook up the Elapsed event for the timer
+            // Hook up the Elapsed event for the timer
             PeriodicTimer.Elapsed += new ElapsedEventHandler(OnTimedEvent);
-            //+++Triggers the event every second
+            // Triggers the event every second
             PeriodicTimer.Interval = 1000;
-            //+++Don't turn the timer on until the game has started
+            // Don't turn the timer on until the game has started
             PeriodicTimer.Enabled = false;
 
             // Index 0 of each dragon list is the opening line shown when a level starts. Later
@@ -729,7 +729,7 @@ namespace ElementalStorm
 
             if (DebugMode)
             {
-                //+++Create and add the framerate display toward the bottom of the game window
+                // Create and add the framerate display toward the bottom of the game window
                 FrameRate fps = new FrameRate(font14);
                 Add(fps);
             }
@@ -1125,7 +1125,7 @@ namespace ElementalStorm
                 EthanSpeech.Text = EthanStrings[line];
             }
 
-            //+++Pause the game
+            // Pause the game
             if (Keyboard.IsTriggered(Key.P))
             {
                 // Pausing stops the countdown and, through the check below, freezes both boards
@@ -1192,7 +1192,7 @@ namespace ElementalStorm
             {
                 if (GameTimer.TotalSeconds > 0)
                 {
-                    //+++Decrement the high score countdown
+                    // Decrement the high score countdown
                     GameTimer -= TimeSpan.FromSeconds(1);
                     GameTimerText.Text = GameTimer.Minutes.ToString() + ":" + GameTimer.Seconds.ToString().PadLeft(2,'0');
                 }

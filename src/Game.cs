@@ -363,7 +363,7 @@ namespace ElementalStorm
             return new BoardPiece(this);
         }
 
-        // Returns and animation
+        // Shows the animation of the new state
         public void ChangeState(EElement newstate, bool flashing)
         {
             m_IsFlashing = flashing;

@@ -50,7 +50,7 @@ namespace ElementalStorm
             set { m_Active = value; }
         }
 
-        // Used to render sprites
+        // Used to render the text
         public void Render()
         {
             // Hidden text is skipped while its contents stay as they are.
@@ -60,7 +60,7 @@ namespace ElementalStorm
             }
         }
 
-        // Used to update sprites
+        // Used to update the text
         public void InternalUpdate()
         {
             // Inactive text keeps rendering but skips its Update.
@@ -71,7 +71,7 @@ namespace ElementalStorm
             Update();
         }
 
-        // Used to update sprites
+        // Used to update the text
         public virtual void Update()
         {
         }
